@@ -305,6 +305,31 @@ namespace FinBook
 				Prefix = prefix;
 			}
 
+			/// <summary>
+			/// Hooks the document's click event, and that of each frame's document through a child
+			/// whose prefix is the frame step a script uses, for example &lt;frame name="main"/&gt;.
+			/// </summary>
+			public void AddEvent( IHTMLDocument2 doc )
+			{
+				if ( doc == null )
+					return;
+				HTMLDocumentEvents2_Event events = (HTMLDocumentEvents2_Event)doc;
+				events.onclick -= new HTMLDocumentEvents2_onclickEventHandler( OnBrowserClick );
+				events.onclick += new HTMLDocumentEvents2_onclickEventHandler( OnBrowserClick );
+
+				Children.Clear();
+				IHTMLFramesCollection2 frames = (IHTMLFramesCollection2)doc.frames;
+				for ( int i = 0; i < frames.length; i++ )
+				{
+					object index = i;
+					IHTMLWindow2 win = (IHTMLWindow2)frames.item( ref index );
+					ClickTrackerForDoc child = new ClickTrackerForDoc( ClickTracker,
+						Prefix + "<frame name=\"" + win.name + "\"/>" );
+					Children.Add( child );
+					child.AddEvent( win.document );
+				}
+			}
+
 			private bool OnBrowserClick(IHTMLEventObj e)
 			{
 				IHTMLElement elem = e.srcElement;

@@ -1,4 +1,3 @@
-using LanlaTor;
 using System.Windows.Forms;
 using System.Collections;
 using FinBook.Report;

@@ -1093,6 +1093,10 @@ namespace FinBook {
 			// authoring.
 			if((ModifierKeys & (Keys.Control | Keys.Shift)) == (Keys.Control | Keys.Shift)) {
 				tAddress.ReadOnly = false;
+				if(_tracker == null) {
+					_tracker = new ClickTracker(_wb);
+				}
+				_tracker.Show();
 				Run("LOGIN");
 			} else {
 				tAddress.ReadOnly = true;

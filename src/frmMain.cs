@@ -162,11 +162,11 @@ namespace FinBook {
         /// <summary>
         /// 明細の日付範囲を取得するのに利用できる最も古い日付です。
         /// </summary>
-        public static DateTime MinDate;
+        public static DateTime MinDate = DateTimePicker.MinimumDateTime;
         /// <summary>
         /// 日付関係に適用される文化情報です。
         /// </summary>
-		public static CultureInfo CultureInfoForDate;
+		public static CultureInfo CultureInfoForDate = new CultureInfo("ja-JP");
 		private string _CustomRowFilter;
 
 		/// <summary>
@@ -292,6 +292,45 @@ namespace FinBook {
             get { return _Period; }
             set {
                 _Period = value;
+                // Custom keeps the dates OnPeriodCustom has set. Every other period is counted
+                // from today; only last month and last year have an end, their last day.
+                DateTime today = DateTime.Today;
+                DateTime month = new DateTime(today.Year, today.Month, 1);
+                DateTime year = new DateTime(today.Year, 1, 1);
+                if (value != Period.Custom) {
+                    _DateTo = DateTime.MaxValue;
+                }
+                switch (value) {
+                    case Period.All:
+                        _DateFrom = DateTime.MinValue;
+                        break;
+                    case Period.ThisMonth:
+                        _DateFrom = month;
+                        break;
+                    case Period.LastMonth:
+                        _DateFrom = month.AddMonths(-1);
+                        _DateTo = month.AddDays(-1);
+                        break;
+                    case Period.ThisYear:
+                        _DateFrom = year;
+                        break;
+                    case Period.LastYear:
+                        _DateFrom = year.AddYears(-1);
+                        _DateTo = year.AddDays(-1);
+                        break;
+                    case Period.Last30Days:
+                        _DateFrom = today.AddDays(-30);
+                        break;
+                    case Period.Last3Months:
+                        _DateFrom = today.AddMonths(-3);
+                        break;
+                    case Period.Last6Months:
+                        _DateFrom = today.AddMonths(-6);
+                        break;
+                    case Period.Last12Months:
+                        _DateFrom = today.AddMonths(-12);
+                        break;
+                }
                 RefreshDataBinding();
             }
         }

@@ -1,4 +1,3 @@
-using LanlaTor;
 using FinBook;
 
 namespace FinBook.Report {
