@@ -81,9 +81,19 @@ namespace FinBook.Tests
 		{
 			Type type = obj as Type ?? obj.GetType();
 			foreach (MethodInfo m in type.GetMethods(Any))
-				if (m.Name == name && m.GetParameters().Length == args.Length)
+				if (m.Name == name && Fits(m.GetParameters(), args))
 					return m.Invoke(obj is Type ? null : obj, args);
 			throw new MissingMethodException(type.Name, name);
+		}
+
+		private static bool Fits(ParameterInfo[] parameters, object[] args)
+		{
+			if (parameters.Length != args.Length)
+				return false;
+			for (int i = 0; i < args.Length; i++)
+				if (args[i] != null && !parameters[i].ParameterType.IsInstanceOfType(args[i]))
+					return false;
+			return true;
 		}
 
 		public static void Pump(Func<bool> until)
