@@ -903,6 +903,7 @@ namespace FinBook
             // 
             // dataGrid
             // 
+            this.dataGrid.AllowSorting = false;
             this.dataGrid.CaptionVisible = false;
             this.dataGrid.DataMember = "";
             this.dataGrid.Dock = System.Windows.Forms.DockStyle.Fill;

@@ -107,7 +107,7 @@ namespace FinBook.Tests
 
 		public static string Data(string name)
 		{
-			return Path.Combine(Path.GetDirectoryName(typeof(Reach).Assembly.Location), "data", name);
+			return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Reach).Assembly.CodeBase).LocalPath), "data", name);
 		}
 	}
 }
