@@ -50,6 +50,7 @@ namespace AxSHDocVw {
 		private readonly CookieContainer _cookies = new CookieContainer();
 		private readonly TextBox _text = new TextBox();
 		private readonly ListBox _links = new ListBox();
+		private bool _showPending;
 
 		public event DWebBrowserEvents2_DocumentCompleteEventHandler DocumentComplete;
 		public event DWebBrowserEvents2_StatusTextChangeEventHandler StatusTextChange;
@@ -191,6 +192,17 @@ namespace AxSHDocVw {
 			}
 		}
 
+		/// <summary>Shows the page again, once the message loop is free, after its document changed.</summary>
+		internal void PageChanged() {
+			if(!_showPending) {
+				_showPending = true;
+				BeginInvoke((MethodInvoker)delegate {
+					_showPending = false;
+					ShowPage();
+				});
+			}
+		}
+
 		/// <summary>The page's text, plainly, and its links and buttons in the list below.</summary>
 		private void ShowPage() {
 			StringBuilder sb = new StringBuilder();
@@ -251,6 +263,9 @@ namespace AxSHDocVw {
 			}
 			foreach(HtmlNode child in n.ChildNodes) {
 				ShowNode(doc, child, sb);
+			}
+			if(HTMLElement.Attr(n, "title") != null) {
+				sb.Append("(" + HTMLElement.Attr(n, "title") + ")");	// as its tooltip would show it
 			}
 			switch(n.Name) {
 			case "td": case "th":

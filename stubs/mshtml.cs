@@ -388,11 +388,13 @@ namespace mshtml {
 				return appendChild(newChild);
 			}
 			Node.InsertBefore(((HTMLElement)newChild).Node, ((HTMLElement)refChild).Node);
+			_doc.Browser.PageChanged();
 			return newChild;
 		}
 
 		public IHTMLDOMNode appendChild(IHTMLDOMNode newChild) {
 			Node.AppendChild(((HTMLElement)newChild).Node);
+			_doc.Browser.PageChanged();
 			return newChild;
 		}
 
