@@ -278,7 +278,7 @@ namespace FinBook {
 					IHTMLTableCell td = (IHTMLTableCell)rw.cells.item(iCell, null);
 					string t3 = text2 + iCell;
 					MarkElement((IHTMLElement)td, "C", t3);
-					MarkElements((IHTMLDOMNode)td, t3);
+					MarkElements(((IHTMLDOMNode)td).firstChild, t3);
 				}
 			}
 		}

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
+using mshtml;
 using Xunit;
 
 namespace FinBook.Tests
@@ -148,14 +150,29 @@ namespace FinBook.Tests
 			Variables vars = Run(
 				"<navigate href='@SITE@/history.html'/>" +
 				"<parsequerystring prefix='q_'><a index='0'/></parsequerystring>" +
-				"<set name='missing'><table index='1'/></set>" +
+				"<set name='missing'><table index='2'/></set>" +
 				"<set name='after' value='1'/>");
 			Assert.Equal("7203", vars["q_code"]);
 			Assert.Equal(true, vars["q_all"]);
 			Assert.Single(_modals.Texts);
 			Assert.Contains("テスト", _modals.Texts[0]);
-			Assert.Contains("<table index=\"1\" />", _modals.Texts[0]);
+			Assert.Contains("<table index=\"2\" />", _modals.Texts[0]);
 			Assert.Equal("1", vars["after"]);
+		}
+
+		[Fact]
+		public void MarkingLabelsEachLinkOnceByItsPath()
+		{
+			Run("<navigate href='@SITE@/history.html'/>");
+			Reach.Call(_wb, "MarkElements");
+			List<string> links = new List<string>();
+			IHTMLElementCollection divs = (IHTMLElementCollection)_wb.Document.all.tags("div");
+			for (int i = 0; i < divs.length; i++) {
+				IHTMLElement div = (IHTMLElement)divs.item(i, null);
+				if (div.innerHTML == "A")
+					links.Add((string)div.getAttribute("title", 0));
+			}
+			Assert.Equal(new[] { "A0", "T1R0C1A0", "T1R0C2A0" }, links);
 		}
 
 		[Fact]
