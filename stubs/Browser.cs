@@ -247,7 +247,7 @@ namespace AxSHDocVw {
 				AddLink(doc.Wrap(n), "ボタン: " + HtmlEntity.DeEntitize(n.InnerText).Trim());
 				break;
 			case "input":
-				if(type == "submit" || type == "image" || type == "button" || type == "reset") {
+				if(HTMLElement.IsButton(type)) {
 					AddLink(doc.Wrap(n), "ボタン: " + value);
 					sb.Append("[" + value + "]");
 				} else if(type == "checkbox" || type == "radio") {
@@ -264,8 +264,9 @@ namespace AxSHDocVw {
 			foreach(HtmlNode child in n.ChildNodes) {
 				ShowNode(doc, child, sb);
 			}
-			if(HTMLElement.Attr(n, "title") != null) {
-				sb.Append("(" + HTMLElement.Attr(n, "title") + ")");	// as its tooltip would show it
+			string title = HTMLElement.Attr(n, "title");
+			if(title != null) {
+				sb.Append("(" + title + ")");	// as its tooltip would show it
 			}
 			switch(n.Name) {
 			case "td": case "th":

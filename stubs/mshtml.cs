@@ -263,7 +263,7 @@ namespace mshtml {
 				string value = null;
 				switch(n.Name) {
 				case "input":
-					if(type == "submit" || type == "image" || type == "button" || type == "reset") {
+					if(HTMLElement.IsButton(type)) {
 						if(n == submitter) {
 							value = HTMLElement.Attr(n, "value") ?? "";
 						}
@@ -281,8 +281,7 @@ namespace mshtml {
 					}
 					break;
 				case "select":
-					List<HtmlNode> options = n.Descendants("option").ToList();
-					HtmlNode option = options.FirstOrDefault(o => o.Attributes["selected"] != null) ?? options.FirstOrDefault();
+					HtmlNode option = n.Descendants("option").ElementAtOrDefault(Wrap(n).selectedIndex);
 					if(option != null) {
 						value = HTMLElement.Attr(option, "value") ?? HtmlEntity.DeEntitize(option.InnerText).Trim();
 					}
@@ -340,6 +339,11 @@ namespace mshtml {
 		}
 
 		internal string Attr(string name) { return Attr(Node, name); }
+
+		/// <summary>An input type that is a button rather than a field.</summary>
+		internal static bool IsButton(string type) {
+			return type == "submit" || type == "image" || type == "button" || type == "reset";
+		}
 
 		private void SetAttr(string name, string value) {
 			Node.SetAttributeValue(name, HtmlDocument.HtmlEncode(value ?? ""));

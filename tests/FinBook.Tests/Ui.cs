@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -29,7 +30,7 @@ namespace FinBook.Tests
 
 		private void OnTick(object sender, EventArgs e)
 		{
-			foreach (Form form in new List<Form>(FormsOf(Application.OpenForms))) {
+			foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) {
 				if (!form.Modal || !form.Visible)
 					continue;
 				FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -41,12 +42,6 @@ namespace FinBook.Tests
 				else
 					form.DialogResult = result;
 			}
-		}
-
-		private static IEnumerable<Form> FormsOf(FormCollection forms)
-		{
-			foreach (Form f in forms)
-				yield return f;
 		}
 
 		private static Button FindButton(Control parent, DialogResult result)
