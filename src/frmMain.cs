@@ -761,10 +761,12 @@ namespace FinBook {
         /// 表示中のデータをすべて選択します。
         /// </summary>
         private void menuItemSelectAll_Click(object sender, EventArgs e) {
-            // Select-all is done by sending Ctrl+A to the grid. This only happens when the grid
-            // accepts focus.
-            if (dataGrid.Focus()) {
-                SendKeys.Send("^A");
+            // Select-all selects every row of the bound view with the grid's own Select. This
+            // only happens when the grid accepts focus.
+            if (dataGrid.Focus() && null != CurrentDataView) {
+                for (int i = 0; i < CurrentDataView.Count; i++) {
+                    dataGrid.Select(i);
+                }
             }
         }
 

@@ -171,7 +171,7 @@ namespace FinBook.Tests
 		}
 
 		[Fact]
-		public void CopyAndCsvWriteTheGridColumns()
+		public void CopySelectAllAndCsvWriteTheGridColumns()
 		{
 			Open(new Ledger().Add(Day, "7203", 0, 1000, 1500, 300).Add(Day.AddDays(1), "6758", 1, -100, 2000));
 			string path = Path.GetTempFileName();
@@ -188,6 +188,10 @@ namespace FinBook.Tests
 			Assert.StartsWith("日付\tコード\t", copied);
 			Assert.Contains("2026/4/6\t7203\t", copied);
 			Assert.DoesNotContain("6758", copied);
+
+			Menu("menuItemSelectAll").PerformClick();
+			Menu("menuItemCopy").PerformClick();
+			Assert.Contains("6758", Clipboard.GetText());
 		}
 
 		[Fact]
