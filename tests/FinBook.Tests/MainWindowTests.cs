@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using GlueWLib;
@@ -57,6 +58,15 @@ namespace FinBook.Tests
 			return values;
 		}
 
+		/// <summary>A press and release on the column's header, through the grid's own mouse events.</summary>
+		private void ClickHeader(int column)
+		{
+			Rectangle cell = Grid.GetCellBounds(0, column);
+			MouseEventArgs args = new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y - 5, 0);
+			Reach.Call(Grid, "OnMouseDown", args);
+			Reach.Call(Grid, "OnMouseUp", args);
+		}
+
 		[Fact]
 		public void PeriodsKeepTheirRows()
 		{
@@ -89,6 +99,57 @@ namespace FinBook.Tests
 
 			Menu("menuItemPeriod0").PerformClick();
 			Assert.Equal(4, View.Count);
+		}
+
+		[Fact]
+		public void LedgerFilesAreSavedOpenedRememberedAndSavedOnQuit()
+		{
+			User user = Reach.Get<User>(_main, "_user");
+			Open(new Ledger().Add(Day, "7203", 0, 100, 1000).Add(Day.AddDays(1), "6758", 0, 100, 2000));
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".fbk");
+			_answer = f => Modals.Choose(f, path);
+			Menu("menuItemFileSaveAs").PerformClick();
+			Assert.True(File.Exists(path));
+
+			Menu("menuItemFileNew").PerformClick();
+			Assert.Equal(0, user.DataSet.Trade.Count);
+			Menu("menuItemFileOpen").PerformClick();
+			Assert.Equal(2, View.Count);
+
+			Menu("menuItemFileNew").PerformClick();
+			Popup("File");
+			Assert.Equal("&1 " + path, Menu("menuItemMRU0").Text);
+			Menu("menuItemMRU0").PerformClick();
+			Assert.Equal(2, View.Count);
+
+			_answer = f => DialogResult.Yes;
+			Menu("menuItemDelete").PerformClick();
+			_answer = f => DialogResult.Cancel;
+			Menu("menuItemQuit").PerformClick();
+			Assert.True(_main.Visible);
+			_answer = f => DialogResult.Yes;
+			Menu("menuItemQuit").PerformClick();
+			Assert.True(_main.IsDisposed);
+			UserData saved = new UserData();
+			saved.ReadXml(path);
+			Assert.Equal(1, saved.Trade.Count);
+			File.Delete(path);
+		}
+
+		[Fact]
+		public void HeaderClicksSortTheTradeView()
+		{
+			Open(new Ledger().Add(Day, "7203", 0, 100, 1000).Add(Day.AddDays(1), "6758", 0, 100, 2000)
+				.Add(Day.AddDays(2), "9984", 0, 100, 3000));
+			ClickHeader(1);
+			Assert.Equal(new object[] { "6758", "7203", "9984" }, Column("Symbol"));
+			ClickHeader(1);
+			Assert.Equal(new object[] { "9984", "7203", "6758" }, Column("Symbol"));
+
+			ClickHeader(0);
+			Assert.Equal(new object[] { Day.AddDays(2), Day.AddDays(1), Day }, Column("Date"));
+			ClickHeader(0);
+			Assert.Equal(new object[] { Day, Day.AddDays(1), Day.AddDays(2) }, Column("Date"));
 		}
 
 		[Fact]

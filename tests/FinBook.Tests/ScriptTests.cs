@@ -40,13 +40,19 @@ namespace FinBook.Tests
 			return user;
 		}
 
+		/// <summary>Starts a LOGIN script made of the given steps, with the other command sets given.</summary>
+		private void Start(string steps, string sets = "")
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<ACTIONS id='t' displayName='テスト'><LOGIN>" + steps.Replace("@SITE@", Site) + "</LOGIN>" + sets + "</ACTIONS>");
+			_wb = new Action(NewUser(_owner), doc.DocumentElement).CreateWebBrowser();
+			_wb.Run("LOGIN");
+		}
+
 		/// <summary>Runs a LOGIN script made of the given steps and waits for it to end.</summary>
 		private Variables Run(string steps)
 		{
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml("<ACTIONS id='t' displayName='テスト'><LOGIN>" + steps.Replace("@SITE@", Site) + "</LOGIN></ACTIONS>");
-			_wb = new Action(NewUser(_owner), doc.DocumentElement).CreateWebBrowser();
-			_wb.Run("LOGIN");
+			Start(steps);
 			Reach.Pump(() => !_wb.IsRunning);
 			return _wb.Variables;
 		}
@@ -173,6 +179,43 @@ namespace FinBook.Tests
 					links.Add((string)div.getAttribute("title", 0));
 			}
 			Assert.Equal(new[] { "A0", "T1R0C1A0", "T1R0C2A0" }, links);
+		}
+
+		[Fact]
+		public void ClickTrackerRecordsThePathOfAClickedLink()
+		{
+			Run("<navigate href='@SITE@/history.html'/>");
+			using (ClickTracker tracker = new ClickTracker(Reach.Get<AxSHDocVw.AxWebBrowser>(_wb, "_wb"))) {
+				Reach.Get<MenuItem>(tracker, "menuItem1").PerformClick();
+				IHTMLElementCollection links = (IHTMLElementCollection)_wb.Document.all.tags("A");
+				((IHTMLElement)links.item(2, null)).click();
+				Assert.Equal("<HTML/><BODY index=\"0\"/><TABLE index=\"1\"/><TR index=\"0\"/><TD index=\"2\"/><A index=\"0\"/>\r\n",
+					Reach.Get<TextBox>(tracker, "textBox").Text);
+			}
+		}
+
+		[Fact]
+		public void AbortAsksThenLogsOutAtTheNextPage()
+		{
+			Start("<set name='IsLogin' value='1'/><navigate href='@SITE@/history.html'/>" +
+				"<wait/><set name='a' value='1'/><wait/><set name='b' value='1'/>",
+				"<LOGOUT><set name='IsLogin' value=''/><set name='out' value='1'/></LOGOUT>");
+			Reach.Pump(() => _wb.Document != null && _wb.Document.readyState == "complete");
+			Button abort = Reach.Get<Button>(_wb, "bAbort");
+			_answer = f => DialogResult.No;
+			Reach.Call(_wb, "bAbort_Click", abort, EventArgs.Empty);
+			Reach.Call(_wb, "Navigate", Site + "/history.html");
+			Reach.Pump(() => _wb.Variables.ContainsKey("a") || !_wb.IsRunning);
+			Assert.Equal("1", _wb.Variables["a"]);
+
+			_answer = f => DialogResult.Yes;
+			Reach.Call(_wb, "bAbort_Click", abort, EventArgs.Empty);
+			Assert.True(_wb.IsRunning);
+			Reach.Call(_wb, "Navigate", Site + "/history.html");
+			Reach.Pump(() => !_wb.IsRunning);
+			Assert.Equal("1", _wb.Variables["out"]);
+			Assert.False(_wb.Variables.ContainsKey("b"));
+			Assert.Equal(2, _modals.Texts.Count);
 		}
 
 		[Fact]

@@ -36,12 +36,24 @@ namespace FinBook.Tests
 				FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
 				Texts.Add(message != null ? (string)message.GetValue(form) : form.GetType().Name);
 				DialogResult result = _answer(form);
-				Button button = FindButton(form, result);
+				if (result == DialogResult.None)
+					continue;	// answered by the answer itself
+				// Mono's message box gives its No button the DialogResult Cancel: answer it directly.
+				Button button = message == null ? FindButton(form, result) : null;
 				if (button != null)
 					button.PerformClick();
 				else
 					form.DialogResult = result;
 			}
+		}
+
+		/// <summary>Answers a file dialog's form with the path, as a user types it and presses its open or save button.</summary>
+		public static DialogResult Choose(Form form, string path)
+		{
+			FileDialog dialog = Reach.Get<FileDialog>(form, "owner");
+			Reach.Get<ComboBox>(dialog, "fileNameComboBox").Text = path;
+			Reach.Get<Button>(dialog, "openSaveButton").PerformClick();
+			return DialogResult.None;
 		}
 
 		private static Button FindButton(Control parent, DialogResult result)
@@ -68,7 +80,9 @@ namespace FinBook.Tests
 		public static T Get<T>(object obj, string name)
 		{
 			Type type = obj as Type ?? obj.GetType();
-			FieldInfo field = type.GetField(name, Any);
+			FieldInfo field = null;
+			for (Type t = type; field == null && t != null; t = t.BaseType)
+				field = t.GetField(name, Any);	// a base class's private field too
 			return (T)(field != null ? field.GetValue(obj) : type.GetProperty(name, Any).GetValue(obj, null));
 		}
 
