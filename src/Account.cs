@@ -287,7 +287,7 @@ namespace FinBook
 						}
 						vars.Remove(name2);
 					}
-					else if ( !col.AutoIncrement && col.Expression == null )
+					else if ( !col.AutoIncrement && col.Expression.Length == 0 )
 					{
 						// Columns the statement did not supply are set to DBNull explicitly rather
 						// than left at their defaults.

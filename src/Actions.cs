@@ -505,12 +505,18 @@ namespace FinBook
 					// Each field is preceded by the separator and the first character is dropped
 					// at the end. This relies on a one-character separator.
 					str.Append( Separator );
+					string text;
 					if ( Convert.IsDBNull(obj) )
-						str.Append( col.NullText );
+						text = col.NullText;
 					else if ( obj.GetType() == typeof(DateTime) )
-						str.Append( ((DateTime)obj).ToString("yyyy/M/d", frmMain.CultureInfoForDate) );
+						text = ((DateTime)obj).ToString("yyyy/M/d", frmMain.CultureInfoForDate);
 					else
-						str.Append( obj.ToString() );
+						text = obj.ToString();
+					// A field holding the separator, a quote or a line break is quoted, with its
+					// quotes doubled.
+					if ( text.IndexOfAny( (Separator + "\"\r\n").ToCharArray() ) >= 0 )
+						text = "\"" + text.Replace( "\"", "\"\"" ) + "\"";
+					str.Append( text );
 				}
 				stm.WriteLine( str.ToString( 1, str.Length - 1 ) );
 			}

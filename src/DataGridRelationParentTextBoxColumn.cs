@@ -140,6 +140,16 @@ namespace FinBook
 		}
 
 		/// <summary>
+		/// Override Commit
+		/// </summary>
+		protected override bool Commit( CurrencyManager dataSource, int rowNum )
+		{
+			// The text box holds the parent's value, so it is never written into the bound column.
+			Abort( rowNum );
+			return true;
+		}
+
+		/// <summary>
 		///		親テーブルを参照するマッピング名の形式を定義する正規表現パターン
 		///		マッチしたときは以下のグループが取ることができる
 		///		0. マッチした文字列全体

@@ -260,14 +260,14 @@ namespace FinBook
 
 		private void Export( Account account, DataView view )
 		{	
-			// The last row of the view supplies the new LastExported. It is set before the file is
-			// written.
+			// The last row of the view supplies the new LastExported. It is set only after the file
+			// is written, so a failed export leaves it unchanged.
 			UserData.TradeRow lastTran = (UserData.TradeRow)view[ view.Count-1 ].Row;
-			account.LastExported = lastTran.Date;
 
 			OFXWriter writer = new OFXWriter();
 			writer.Write( account, view );
 			writer.Close();
+			account.LastExported = lastTran.Date;
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace FinBook
 		#region CultureInfo の上書き
 
 		/// <summary>
-		/// Only ICustomFormatter is served. Every other service gets null.
+		/// ICustomFormatter is served by FinBookFormat. Every other service is the culture's own.
 		/// </summary>
 		public override object GetFormat(Type service)
 		{
@@ -27,14 +27,14 @@ namespace FinBook
 			if(service == typeof(ICustomFormatter))
 				return _format;
 			else
-				return null;
+				return base.GetFormat(service);
 		}
 
 		public override NumberFormatInfo NumberFormat
 		{
 			get
 			{
-				return null;
+				return base.NumberFormat;
 			}
 		}
 

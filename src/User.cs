@@ -215,9 +215,9 @@ namespace FinBook {
 			if (PathMRU.Count == 0 || PathMRU[0].ToString() != fileName) {
 				int oldIndex = PathMRU.IndexOf(fileName);
 				if (oldIndex > 0) PathMRU.RemoveAt(oldIndex);
-				// The list is not trimmed here; SaveMRU writes every entry, so it can grow past
-				// MRUMax while LoadMRU reads back only the first MRUMax.
+				// The list is trimmed to MRUMax, the entries SaveMRU writes and LoadMRU reads back.
 				PathMRU.Insert(0, fileName);
+				if (PathMRU.Count > MRUMax) PathMRU.RemoveAt(MRUMax);
 				SaveMRU();
 			}
 		}

@@ -834,7 +834,7 @@ namespace FinBook {
 					// first matching case wins. When none matches, an else element is required or
 					// the step fails with the value that was tested.
 					if(regexpAttr != null && caseNode.ChildNodes.Count <= 1) {
-						string val = GetRegexResult(value.ToString(), regexpAttr.Value);
+						string val = GetRegexResult(Convert.ToString(value), regexpAttr.Value);
 						if(val != null) {
 							XmlNode thenNode = caseNode.SelectSingleNode("then");
 							if(thenNode != null) {
@@ -849,7 +849,7 @@ namespace FinBook {
 			{
 				XmlNode elseNode = node.SelectSingleNode("else");
 				if(elseNode == null) {
-							throw new InvalidHtmlException(this, node, value.ToString());
+							throw new InvalidHtmlException(this, node, Convert.ToString(value));
 				}
 				elseNode = elseNode.FirstChild;
 				if(elseNode != null) {

@@ -943,15 +943,16 @@ namespace FinBook {
         }
 
         private void OnPeriodCustom(object sender, EventArgs e) {
-            PeriodDialog dlg = new PeriodDialog();
-            dlg.DateFrom = DateFrom;
-            dlg.DateTo = DateTo;
-            if (DialogResult.OK != dlg.ShowDialog(this)) return;
+            using (PeriodDialog dlg = new PeriodDialog()) {
+                dlg.DateFrom = DateFrom;
+                dlg.DateTo = DateTo;
+                if (DialogResult.OK != dlg.ShowDialog(this)) return;
 
-            // Both dates are stored before Period is set, because the Period setter triggers the
-            // rebind that uses them.
-            DateFrom = dlg.DateFrom;
-            DateTo = dlg.DateTo;
+                // Both dates are stored before Period is set, because the Period setter triggers the
+                // rebind that uses them.
+                DateFrom = dlg.DateFrom;
+                DateTo = dlg.DateTo;
+            }
             this.Period = Period.Custom;
         }
         #endregion

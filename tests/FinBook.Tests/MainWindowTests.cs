@@ -234,13 +234,13 @@ namespace FinBook.Tests
 		[Fact]
 		public void CopySelectAllAndCsvWriteTheGridColumns()
 		{
-			Open(new Ledger().Add(Day, "7203", 0, 1000, 1500, 300).Add(Day.AddDays(1), "6758", 1, -100, 2000));
+			Open(new Ledger().Add(Day, "7203", 0, 1000, 1500, 300).Add(Day.AddDays(1), "6758,\"B\"", 1, -100, 2000));
 			string path = Path.GetTempFileName();
 			Reach.Call(typeof(CSVWriter), "WriteToCSV", path, Grid);
 			string[] lines = File.ReadAllLines(path, System.Text.Encoding.Default);
 			Assert.Equal(3, lines.Length);
 			Assert.StartsWith("日付,コード,銘柄名,取引,売買,数量,単価,手数料,", lines[0]);
-			Assert.StartsWith("2026/4/7,6758,銘柄6758,信用新規,売付,-100,2000,0,", lines[1]);
+			Assert.StartsWith("2026/4/7,\"6758,\"\"B\"\"\",\"銘柄6758,\"\"B\"\"\",信用新規,売付,-100,2000,0,", lines[1]);
 			Assert.StartsWith("2026/4/6,7203,銘柄7203,現物,買付,1000,1500,300,", lines[2]);
 
 			Grid.CurrentCell = new DataGridCell(1, 0);

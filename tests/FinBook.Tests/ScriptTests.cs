@@ -133,6 +133,8 @@ namespace FinBook.Tests
 				"  <case regexp='現物'><then><set name='t' value='0'/></then></case>" +
 				"  <case regexp='返済'><then><set name='t' value='2'/></then></case>" +
 				"  <else><set name='t' value='9'/></else></select>" +
+				"<select><expr value=''/><case regexp='.'><then><set name='e' value='0'/></then></case>" +
+				"  <else><set name='e' value='1'/></else></select>" +
 				"<if><expr value='$lt'/><then><set name='then' value='1'/></then><else><set name='else' value='1'/></else></if>" +
 				"<set name='Year' value='2025'/>" +
 				"<set name='short' value='12/30' DateFormat='yyyy/M/d'/>" +
@@ -145,6 +147,7 @@ namespace FinBook.Tests
 			Assert.Equal("3600", vars["copy"]);
 			Assert.Equal("$a", vars["literal"]);
 			Assert.Equal("2", vars["t"]);
+			Assert.Equal("1", vars["e"]);
 			Assert.True(vars.ContainsKey("then") && !vars.ContainsKey("else"));
 			Assert.Equal(new DateTime(2025, 12, 30), vars["short"]);
 			Assert.Equal(new DateTime(2026, 1, 5), vars["long"]);
