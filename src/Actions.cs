@@ -480,6 +480,8 @@ namespace FinBook
 				return;
 
 			WriteHeader( stm, columnStyles );
+			// A field holding one of these characters is quoted, with its quotes doubled.
+			char[] quotedChars = ( Separator + "\"\r\n" ).ToCharArray();
 
 			int rowIndex = -1;
 			DataGridCell current = dg.CurrentCell;
@@ -512,9 +514,7 @@ namespace FinBook
 						text = ((DateTime)obj).ToString("yyyy/M/d", frmMain.CultureInfoForDate);
 					else
 						text = obj.ToString();
-					// A field holding the separator, a quote or a line break is quoted, with its
-					// quotes doubled.
-					if ( text.IndexOfAny( (Separator + "\"\r\n").ToCharArray() ) >= 0 )
+					if ( text.IndexOfAny( quotedChars ) >= 0 )
 						text = "\"" + text.Replace( "\"", "\"\"" ) + "\"";
 					str.Append( text );
 				}
